@@ -1,0 +1,7 @@
+using Godot;
+
+public class PolyRock : StaticBody2D
+{
+    [Export]
+    public Vector2[] polygon;
+}
