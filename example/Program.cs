@@ -8,14 +8,14 @@ namespace ld48.Example
 {
     public class Host
     {
-        public const float Delta = 1 / 60f;
+        private const float Delta = 1 / 60f;
         public readonly SceneTree Tree = new SceneTree();
         public int Frame;
 
         public Host()
         {
             Scenes.Save();
-            Hero.hp = 3;
+            Hero.hp = 3; // static in the game: a new start has all three hearts, as a new process would
             Tree.Root.AddChild(ResourceLoader.Load<PackedScene>("res://scene/Game.tscn").Instance());
         }
 
