@@ -139,8 +139,7 @@ namespace Godot
     public class RandomNumberGenerator
     {
         private System.Random random = new System.Random();
-        private ulong seed;
-        public ulong Seed { get => seed; set { seed = value; random = new System.Random((int)(value ^ (value >> 32))); } }
+        public ulong Seed { set => random = new System.Random((int)(value ^ (value >> 32))); }
         public float Randf() => (float)random.NextDouble();
         public float RandfRange(float from, float to) => from + (to - from) * Randf();
         public int RandiRange(int from, int to) => random.Next(from, to + 1);
