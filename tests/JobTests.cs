@@ -89,6 +89,25 @@ public class JobTests
     }
 
     [Fact]
+    public void Job03_LandingBesideAWallHurtsOnceNotOncePerSubStep()
+    {
+        var wall = new StaticBody2D();
+        wall.AddChild(new CollisionPolygon2D { Polygon = new[] { new Vector2(1103, 100), new Vector2(1163, 100), new Vector2(1163, 166), new Vector2(1103, 166) } });
+        host.Game.AddChild(wall);
+        host.Frames(10);
+        float[] hurt = new[] { 1000f, 1100f }.Select(x =>
+        {
+            Hero.hp = 3;
+            Hero.Position = new Vector2(x, 164);
+            Hero.velocity = new Vector2(333, 530);
+            host.Frames(1);
+            return 3 - Hero.hp;
+        }).ToArray();
+        Assert.True(hurt[0] > 0);
+        Assert.Equal(hurt[0], hurt[1], 3);
+    }
+
+    [Fact]
     public void Job04_ThrowFliesTowardTheMouseAndSticksInRock()
     {
         host.Frames(30);
@@ -243,6 +262,15 @@ public class JobTests
         Assert.False(host.Tree.QuitRequested);
         host.Frames(20);
         Assert.True(host.Tree.QuitRequested);
+    }
+
+    [Fact]
+    public void Job12_PlainStoryMessageEndsAndHandsOnToo()
+    {
+        host.Game.GetNode("MessageArea").Set("flash", false);
+        Hero.Position = new Vector2(-500, 0);
+        host.Frames(252);
+        Assert.Equal(new[] { "The rope slips." }, host.Texts());
     }
 
     [Fact]

@@ -312,6 +312,7 @@ public class Hero : KinematicBody2D
                         }
                     }
                 }
+                previousVelocity = v * iterations;
                 leftRope.UpdateRope();
                 rightRope.UpdateRope();
             }

@@ -27,7 +27,7 @@ public class Message : Node2D
     {
         base._Process(delta);
         intensity -= delta * 0.25f;
-        color.Color = Extensions.C(intensity).Alpha(simple ? 0 : intensity);
+        if (!simple) color.Color = Extensions.C(intensity).Alpha(simple ? 0 : intensity);
         if (intensity <= 0)
         {
             receiver?.Next();

@@ -54,6 +54,7 @@ namespace Godot
         private Node parent;
         internal SceneTree tree;
         private bool ready;
+        internal bool freed;
 
         public Node() { Name = GetType().Name; }
 
@@ -101,6 +102,7 @@ namespace Godot
             {
                 n.tree?.RockChanged();
                 n.tree = null;
+                n.freed = true;
             }
         }
 
@@ -161,7 +163,12 @@ namespace Godot
     }
 
     public class Control : CanvasItem { public Vector2 RectSize { get; set; } }
-    public class ColorRect : Control { public Color Color { get; set; } = Colors.White; }
+    // A freed node is disposed: using it throws, as in Godot.
+    public class ColorRect : Control
+    {
+        private Color color = Colors.White;
+        public Color Color { get => color; set => color = freed ? throw new System.ObjectDisposedException(GetType().FullName) : value; }
+    }
     public class TextureRect : Control { public Texture Texture { get; set; } }
     public class Label : Control { }
     public class CanvasLayer : Node { }
