@@ -163,7 +163,7 @@ namespace Godot
     }
 
     public class Control : CanvasItem { public Vector2 RectSize { get; set; } }
-    // A freed node is disposed: using it throws, as in Godot.
+    // Setting the colour of a freed ColorRect throws, as Godot does for a disposed object.
     public class ColorRect : Control
     {
         private Color color = Colors.White;
