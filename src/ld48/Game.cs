@@ -16,30 +16,30 @@ public class Game : Node2D
         menuScene = ResourceLoader.Load<PackedScene>("res://scene/Menu.tscn");
 
         font = new DynamicFont();
-        (font as DynamicFont).FontData = ResourceLoader.Load<DynamicFontData>("res://resources/upheaval.ttf");
-        (font as DynamicFont).Size = 16;
-        (font as DynamicFont).UseFilter = false;
-        (font as DynamicFont).UseMipmaps = false;
+        font.FontData = ResourceLoader.Load<DynamicFontData>("res://resources/upheaval.ttf");
+        font.Size = 16;
+        font.UseFilter = false;
+        font.UseMipmaps = false;
 
         bigFont = new DynamicFont();
-        (bigFont as DynamicFont).FontData = ResourceLoader.Load<DynamicFontData>("res://resources/upheaval.ttf");
-        (bigFont as DynamicFont).Size = 64;
-        (bigFont as DynamicFont).UseFilter = false;
-        (bigFont as DynamicFont).UseMipmaps = false;
-        (bigFont as DynamicFont).OutlineColor = Colors.Black;
-        (bigFont as DynamicFont).OutlineSize = 2;
+        bigFont.FontData = ResourceLoader.Load<DynamicFontData>("res://resources/upheaval.ttf");
+        bigFont.Size = 64;
+        bigFont.UseFilter = false;
+        bigFont.UseMipmaps = false;
+        bigFont.OutlineColor = Colors.Black;
+        bigFont.OutlineSize = 2;
 
         horror = new DynamicFont();
-        (horror as DynamicFont).FontData = ResourceLoader.Load<DynamicFontData>("res://resources/angst.ttf");
-        (horror as DynamicFont).Size = 64;
-        (horror as DynamicFont).UseFilter = true;
-        (horror as DynamicFont).UseMipmaps = true;
+        horror.FontData = ResourceLoader.Load<DynamicFontData>("res://resources/angst.ttf");
+        horror.Size = 64;
+        horror.UseFilter = true;
+        horror.UseMipmaps = true;
 
         alert = new DynamicFont();
-        (alert as DynamicFont).FontData = ResourceLoader.Load<DynamicFontData>("res://resources/alert.ttf");
-        (alert as DynamicFont).Size = 64;
-        (alert as DynamicFont).UseFilter = true;
-        (alert as DynamicFont).UseMipmaps = true;
+        alert.FontData = ResourceLoader.Load<DynamicFontData>("res://resources/alert.ttf");
+        alert.Size = 64;
+        alert.UseFilter = true;
+        alert.UseMipmaps = true;
     }
 
     public override void _Process(float delta)
