@@ -157,7 +157,7 @@ public class Hero : KinematicBody2D
 
     public void Toast(string text, bool flash, MessageArea receiver = null)
     {
-        Message m = messageScene.Instance<Message>() as Message;
+        Message m = messageScene.Instance<Message>();
         m.message = text;
         m.simple = !flash;
         m.receiver = receiver;
@@ -305,10 +305,10 @@ public class Hero : KinematicBody2D
 
                     if (previousVelocity.Length() > 10)
                     {
-                        float w5 = (previousVelocity.Normalized().Dot(-collision.Normal) + 0.5f) * previousVelocity.Length();
-                        if (w5 > 500)
+                        float impact = (previousVelocity.Normalized().Dot(-collision.Normal) + 0.5f) * previousVelocity.Length();
+                        if (impact > 500)
                         {
-                            Hit((w5 - 500) / 100);
+                            Hit((impact - 500) / 100);
                         }
                     }
                 }
