@@ -21,25 +21,25 @@ public class Cave : StaticBody2D
         List<Vector2> lefts = new List<Vector2>();
         List<Vector2> rights = new List<Vector2>();
 
-        Vector2 t1 = Extensions.V2(0, 0);
-        Vector2 t2 = Extensions.V2(0, 10);
+        Vector2 center = Extensions.V2(0, 0);
+        Vector2 step = Extensions.V2(0, 10);
 
         float w = 300;
 
         for (int x = 0; x < 200; x++)
         {
-            centers.Add(t1);
-            path.AddPoint(t1);
+            centers.Add(center);
+            path.AddPoint(center);
 
-            t1 += t2 * 10;
-            t2 += Extensions.V2(
+            center += step * 10;
+            step += Extensions.V2(
                 Random.RandFloat(
-                    Extensions.Clamp(-(t2.x + 25), -30, 0),
-                    Extensions.Clamp(-(t2.x - 25), 0, 30)
+                    Extensions.Clamp(-(step.x + 25), -30, 0),
+                    Extensions.Clamp(-(step.x - 25), 0, 30)
                 ),
                 Random.RandFloat(
-                    Extensions.Clamp(-(t2.y - 10), -25, 0),
-                    Extensions.Clamp(-(t2.y - 20), 0, 25)
+                    Extensions.Clamp(-(step.y - 10), -25, 0),
+                    Extensions.Clamp(-(step.y - 20), 0, 25)
                 )
             );
         }
@@ -50,11 +50,11 @@ public class Cave : StaticBody2D
 
         int j = 0;
         List<Rock> rocks = new List<Rock>();
-        foreach (Vector2 pointi in pathPoints)
+        foreach (Vector2 point in pathPoints)
         {
             j += 1;
-            Vector2 left = pointi - Extensions.V2(w / 2, 0);
-            Vector2 right = pointi + Extensions.V2(w / 2, 0);
+            Vector2 left = point - Extensions.V2(w / 2, 0);
+            Vector2 right = point + Extensions.V2(w / 2, 0);
 
             lefts.Add(left);
             rights.Add(right);
