@@ -323,8 +323,8 @@ public class RopeController : Node2D
 		EndSegment().QueueFree();
 		ropeSegments.RemoveAt(ropeSegments.Count - 1);
 
-		var firstSegment = EndSegment();
-		firstSegment.freeze = false;
+		var endSegment = EndSegment();
+		endSegment.freeze = false;
 	}
 
 	public void DropRope()
