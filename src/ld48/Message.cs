@@ -39,10 +39,10 @@ public class Message : Node2D
     public override void _Draw()
     {
         base._Draw();
-        Vector2 textWidth = Game.alert.GetStringSize(message);
+        Vector2 textSize = Game.alert.GetStringSize(message);
         DrawString(
             Game.alert, 
-            GetViewportRect().Size / 2 + GetViewportRect().Position - textWidth / 2 + Extensions.V2(0, Game.horror.GetAscent()),
+            GetViewportRect().Size / 2 + GetViewportRect().Position - textSize / 2 + Extensions.V2(0, Game.horror.GetAscent()),
             message,
             Extensions.C(Extensions.Clamp(1 - intensity * intensity, 0, 1)).Alpha(intensity)
         );
