@@ -26,7 +26,7 @@ public class PixelCamera : Camera2D
         
         fade.Color = fadeColor;
 
-        ((postShader.Material as ShaderMaterial)).SetShaderParam("cameraPosition", GetCameraPosition());
+        (postShader.Material as ShaderMaterial).SetShaderParam("cameraPosition", GetCameraPosition());
     }
 
     private ColorRect postShader;
@@ -36,6 +36,6 @@ public class PixelCamera : Camera2D
     {
         postShader.RectSize = viewport.Size;
         fade.RectSize = viewport.Size;
-        ((postShader.Material as ShaderMaterial)).SetShaderParam("viewportSize", viewport.Size);
+        (postShader.Material as ShaderMaterial).SetShaderParam("viewportSize", viewport.Size);
     }
 }
