@@ -11,8 +11,8 @@ public class SilentMessage : Node2D
 	public override void _Ready()
 	{
 		base._Ready();
-		var n = GetNode("Canvas");
-		color = n.GetNode<ColorRect>("ColorRect");
+		var canvas = GetNode("Canvas");
+		color = canvas.GetNode<ColorRect>("ColorRect");
 	}
 
 	float intensity = 0f;
