@@ -24,7 +24,7 @@ namespace ld48
 		}
 
 		/// <summary>
-		/// Returns true if the probability stikes
+		/// Returns true if the probability strikes
 		/// </summary>
 		public static bool Probability(float p)
 		{
